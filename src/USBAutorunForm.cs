@@ -322,6 +322,13 @@ namespace USBAutorun
             {
             }
         }
+        /// <summary>
+        /// Takes the icon out of the tray, which under Mono otherwise keeps the process alive
+        /// </summary>
+        private void USBAutorunForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            notifyIcon.Dispose();
+        }
         private void hideMainForm()
         {
             this.ShowIcon = false;
