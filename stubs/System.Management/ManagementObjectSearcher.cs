@@ -1,15 +1,19 @@
-// Stand-in for WMI (System.Management), for running under Mono, where System.Management throws
-// NotImplementedException. Built only when not building on Windows; a Windows build uses the real
-// System.Management.
+// Stand-in for Windows' device services, for running under Mono, where System.Management (WMI)
+// throws NotImplementedException and no WM_DEVICECHANGE is ever sent. Built only when not building
+// on Windows; a Windows build uses the real System.Management.
 //
 // The devices plugged in now are the lines of a text file: DeviceID, a tab, Name. Its path is the
 // environment variable PNP_DEVICES_FILE, else pnp-devices.txt in the current folder; no file means
-// no devices. ManagementObjectSearcher answers "SELECT <properties or *> FROM Win32_PnpEntity" from it.
+// no devices. ManagementObjectSearcher answers "SELECT <properties or *> FROM Win32_PnpEntity" from
+// it, and a watcher sends WM_DEVICECHANGE to the open forms when device IDs appear in it or leave it.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
 
 namespace System.Management
 {
@@ -18,6 +22,7 @@ namespace System.Management
         public ManagementObjectSearcher(string queryString)
         {
             Query = new ObjectQuery(queryString);
+            DeviceChangeBroadcast.Start();
         }
 
         public ObjectQuery Query { get; private set; }
@@ -118,6 +123,74 @@ namespace System.Management
                 devices.Add(new KeyValuePair<string, string>(parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : null));
             }
             return devices;
+        }
+    }
+
+    /// <summary>
+    /// Polls the devices file and, when device IDs appear or leave, hands WM_DEVICECHANGE with
+    /// DBT_DEVICEARRIVAL or DBT_DEVICEREMOVECOMPLETE to each open form on its own UI thread.
+    /// </summary>
+    internal static class DeviceChangeBroadcast
+    {
+        const int WM_DEVICECHANGE = 0x219;
+        const int DBT_DEVICEARRIVAL = 0x8000;
+        const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+
+        private static readonly MethodInfo _wndProc = typeof(Control).GetMethod("WndProc",
+            BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Message).MakeByRefType() }, null);
+        private static readonly object _startLock = new object();
+        private static Thread _watcher;
+
+        public static void Start()
+        {
+            lock (_startLock)
+            {
+                if (_watcher != null)
+                    return;
+                _watcher = new Thread(Watch) { IsBackground = true, Name = "PnP devices file watcher" };
+                _watcher.Start();
+            }
+        }
+
+        private static void Watch()
+        {
+            HashSet<string> known = CurrentIDs();
+            while (true)
+            {
+                Thread.Sleep(250);
+                try
+                {
+                    HashSet<string> now = CurrentIDs();
+                    if (known.Except(now).Any())
+                        Send(DBT_DEVICEREMOVECOMPLETE);
+                    if (now.Except(known).Any())
+                        Send(DBT_DEVICEARRIVAL);
+                    known = now;
+                }
+                catch (Exception)
+                {
+                    // A file caught half written or a form closing meanwhile: the next poll retries.
+                }
+            }
+        }
+
+        private static HashSet<string> CurrentIDs()
+        {
+            return new HashSet<string>(PnpDevicesFile.Read().Select(d => d.Key));
+        }
+
+        private static void Send(int code)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                if (!form.IsHandleCreated || form.IsDisposed)
+                    continue;
+                Form target = form;
+                target.BeginInvoke((MethodInvoker)delegate
+                {
+                    _wndProc.Invoke(target, new object[] { Message.Create(target.Handle, WM_DEVICECHANGE, (IntPtr)code, IntPtr.Zero) });
+                });
+            }
         }
     }
 }

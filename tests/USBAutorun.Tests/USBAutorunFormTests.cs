@@ -68,6 +68,48 @@ namespace USBAutorun.Tests
             Assert.Equal(StickID, Assert.Single(Ui.Run(() => form.ReadDeviceFile())).DeviceID);
         }
 
+        [Fact]
+        public void RegisteredArrivalRunsItsProgram()
+        {
+            WriteDevicesConf("1.0.0.0", Stick, Card);
+            Plug(StickID, "Stick");
+            USBAutorunForm form = Start();
+
+            Plug(CardID, "Card");
+
+            WaitForLog(form, "Card Connected");
+            Assert.Contains(Folder, Log(form));
+            Assert.DoesNotContain("Stick", Log(form));
+        }
+
+        [Fact]
+        public void RegisteredRemovalIsLogged()
+        {
+            WriteDevicesConf("1.0.0.0", Stick);
+            Plug(StickID, "Stick");
+            USBAutorunForm form = Start();
+
+            Unplug(StickID);
+
+            WaitForLog(form, "Stick is Disconnected");
+        }
+
+        [Fact]
+        public void UnregisteredArrivalRunsNothingAndAMissingProgramIsLogged()
+        {
+            WriteDevicesConf("1.0.0.0", new DeviceEntity("Broken", CardID, "/nonexistent/program"));
+            USBAutorunForm form = Start();
+
+            Plug(StickID, "Stick");
+            Plug(CardID, "Broken");
+
+            WaitForLog(form, "Win32Exception");
+            Assert.DoesNotContain("Stick", Log(form));
+            Assert.DoesNotContain("not recognized", Log(form));
+            Unplug(CardID);
+            WaitForLog(form, "Broken is Disconnected");
+        }
+
         /// <summary>
         /// Mono's Process.Start first runs the URL as a path below the current folder, and only
         /// then tries the system's URL opener, so a recorder placed at that path sees the page.

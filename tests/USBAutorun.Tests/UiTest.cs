@@ -98,11 +98,19 @@ namespace USBAutorun.Tests
         }
 
         /// <summary>
-        /// Plugs a device in the stand-in's device file.
+        /// Plugs a device in the stand-in's device file, and gives its watcher time to see it.
         /// </summary>
         protected static void Plug(string id, string name)
         {
             File.AppendAllText(Environment.GetEnvironmentVariable("PNP_DEVICES_FILE"), id + "\t" + name + "\n");
+            Thread.Sleep(600);
+        }
+
+        protected static void Unplug(string id)
+        {
+            string file = Environment.GetEnvironmentVariable("PNP_DEVICES_FILE");
+            File.WriteAllLines(file, File.ReadAllLines(file).Where(line => !line.StartsWith(id + "\t")));
+            Thread.Sleep(600);
         }
 
         /// <summary>
@@ -148,6 +156,11 @@ namespace USBAutorun.Tests
         protected static string Log(Form form)
         {
             return Ui.Run(() => Find<TextBox>(form, "textBoxLog").Text);
+        }
+
+        protected static void WaitForLog(Form form, string text)
+        {
+            Ui.WaitUntil(() => Find<TextBox>(form, "textBoxLog").Text.Contains(text), "\"" + text + "\" in the log");
         }
 
         protected static ToolStripItem ToolStripItem(Form form, string name)
