@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 
 
 namespace USBAutorun
@@ -228,16 +229,17 @@ namespace USBAutorun
 
                     proc.Start();
                     StreamReader sr = proc.StandardOutput;         
-                    // Standard output is read only after exit, so a program that writes more than
-                    // the pipe buffer can hold blocks until the 30000 ms timeout runs out; after
-                    // that it is left running and its output is never shown.
+                    // Standard output is read while the program runs, so a program that writes more
+                    // than the pipe buffer can hold does not block; after the 30000 ms timeout it is
+                    // left running.
+                    Task<string> readOutput = sr.ReadToEndAsync();
                     proc.WaitForExit(30000);
 
                     // If the program is still running after the timeout, no balloon and no log
                     // line are produced for this device.
                     if(proc.HasExited)
                     {
-                        string output = sr.ReadToEnd();
+                        string output = readOutput.Result;
                         notifyIcon.ShowBalloonTip(1000, device.DeviceName + " is Connected and Autorun processed", output, ToolTipIcon.None);
                         // The plain updateLog call is used here, not UpdateLogInvoke, because
                         // Connected is only reached on the UI thread through connectInvoke.
@@ -368,9 +370,9 @@ namespace USBAutorun
             try
             {
                 ds = createDataset();
-                // ReadSchema takes the schema from the file; createDataset still sets up the
-                // expected table names so the lookups below work.
-                ds.ReadXml(_deviceFileName, XmlReadMode.ReadSchema);
+                // createDataset sets up the expected tables, so the file's own schema is skipped:
+                // reading it into tables that already exist would throw.
+                ds.ReadXml(_deviceFileName, XmlReadMode.IgnoreSchema);
 
                 foreach (DataRow dr in ds.Tables[sTemplateTableName].Rows)
                 {
@@ -558,8 +560,9 @@ namespace USBAutorun
                         _currentUSBDeviceIDs = t;       //Update current device list
                     }
                 }
-                catch (Exception)
+                catch (Exception exp)
                 {
+                    UpdateLogInvoke(exp.ToString());
                 }
                 finally
                 {

@@ -13,7 +13,6 @@ namespace USBAutorun.Tests
         const string StickID = @"USB\VID_0781&PID_5567\123";
         const string CardID = @"USB\VID_05E3&PID_0723\9";
         static readonly DeviceEntity Stick = new DeviceEntity("Stick", StickID, "/bin/pwd");
-        static readonly DeviceEntity Card = new DeviceEntity("Card", CardID, "/bin/pwd");
 
         [Fact]
         public void StartReadsDevicesConfAndHidesToTheTray()
@@ -71,7 +70,10 @@ namespace USBAutorun.Tests
         [Fact]
         public void RegisteredArrivalRunsItsProgram()
         {
-            WriteDevicesConf("1.0.0.0", Stick, Card);
+            // More output than a pipe holds comes before the folder.
+            File.WriteAllText("loud.sh", "#!/bin/sh\nhead -c 70000 /dev/zero | tr '\\0' x | fold -w 1000\npwd\n");
+            Process.Start("chmod", "+x loud.sh").WaitForExit();
+            WriteDevicesConf("1.0.0.0", Stick, new DeviceEntity("Card", CardID, Path.Combine(Folder, "loud.sh")));
             Plug(StickID, "Stick");
             USBAutorunForm form = Start();
 
