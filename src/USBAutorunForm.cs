@@ -520,7 +520,7 @@ namespace USBAutorun
                                     // Progress value 1 means connected and 0 means disconnected;
                                     // backgroundWorker_ProgressChanged switches on these same
                                     // numbers, so they have to change together.
-                                    backgroundWorker.ReportProgress(1, getDeviceNameFromLocalList(deviceID));   //if device do not exist, report connected device
+                                    backgroundWorker.ReportProgress(1, getDeviceFromLocalList(deviceID));   //if device do not exist, report connected device
                                 }
                             }
                         }
@@ -541,7 +541,7 @@ namespace USBAutorun
 
                                 if (!exists && existsInDevicesToUse(deviceID))
                                 {
-                                    backgroundWorker.ReportProgress(0, getDeviceNameFromLocalList(deviceID));   //if device do not exist in new list report disconnected device
+                                    backgroundWorker.ReportProgress(0, getDeviceFromLocalList(deviceID));   //if device do not exist in new list report disconnected device
                                 }
                             }
 
@@ -613,7 +613,7 @@ namespace USBAutorun
                 return false;
             }
         }
-        private DeviceEntity getDeviceNameFromLocalList(string deviceID)
+        private DeviceEntity getDeviceFromLocalList(string deviceID)
         {
             try
             {
