@@ -481,7 +481,7 @@ namespace USBAutorun
                     // device message.
                     if (update != UpdateTypes.NOP)
                     {
-                        List<string> t = new List<string>();
+                        List<string> updatedDeviceIDs = new List<string>();
 
                         searcher.Query.QueryString = _selectAll;   //Get Connected USB devices
                         collection = searcher.Get();
@@ -499,7 +499,7 @@ namespace USBAutorun
                             // here whether or not the device is registered.
                             foreach (string deviceID in _tempDeviceIDs)
                             {
-                                t.Add(deviceID);
+                                updatedDeviceIDs.Add(deviceID);
 
                                 bool exists = false;
 
@@ -550,14 +550,14 @@ namespace USBAutorun
                             // the compare and the update.
                             foreach (ManagementObject device in collection)      //Fill list with current device
                             {
-                                t.Add(device["DeviceID"].ToString());
+                                updatedDeviceIDs.Add(device["DeviceID"].ToString());
                             }
                         }
 
                         // The snapshot replaces the baseline after every Connected or Disconnected
                         // pass, so the next event is compared with the device set seen here and a
                         // device already in the baseline is not reported again.
-                        _currentUSBDeviceIDs = t;       //Update current device list
+                        _currentUSBDeviceIDs = updatedDeviceIDs;       //Update current device list
                     }
                 }
                 catch (Exception exp)
