@@ -154,7 +154,7 @@ namespace USBAutorun
             this.Name = "USBAutorunForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "USB Autorun";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.USBAutoRunForm_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.USBAutorunForm_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.USBAutorunForm_FormClosed);
             this.Shown += new System.EventHandler(this.USBAutorunForm_Shown);
             this.contextMenuStrip.ResumeLayout(false);

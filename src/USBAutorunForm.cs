@@ -300,7 +300,7 @@ namespace USBAutorun
         /// <summary>
         /// Closing Main Form
         /// </summary>
-        private void USBAutoRunForm_FormClosing(object sender, FormClosingEventArgs e)
+        private void USBAutorunForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             try
             {
