@@ -4,7 +4,6 @@ using System.Management;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
-using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -33,7 +32,7 @@ namespace USBAutorun
         #endregion
 
         #region Objects
-        private System.Version dsVersion = new Version(1, 0, 0, 0);
+        private Version dsVersion = new Version(1, 0, 0, 0);
         private List<string> _currentUSBDeviceIDs = new List<string>();
         private ManagementObjectSearcher searcher = new ManagementObjectSearcher(
          _selectAll);
@@ -228,11 +227,10 @@ namespace USBAutorun
                     proc.StartInfo.FileName = device.FilePathName;
 
                     proc.Start();
-                    StreamReader sr = proc.StandardOutput;         
                     // Standard output is read while the program runs, so a program that writes more
                     // than the pipe buffer can hold does not block; after the 30000 ms timeout it is
                     // left running.
-                    Task<string> readOutput = sr.ReadToEndAsync();
+                    Task<string> readOutput = proc.StandardOutput.ReadToEndAsync();
                     proc.WaitForExit(30000);
 
                     // If the program is still running after the timeout, no balloon and no log
@@ -699,7 +697,7 @@ namespace USBAutorun
         {
             try
             {
-                System.Diagnostics.Process.Start("https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=YOUR_PAYPAL_BUTTON_ID&lc=US&item_name=USBAutorun&currency_code=USD&bn=PP%2dDonationsBF%3abtn_donate_SM%2egif%3aNonHosted");
+                Process.Start("https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=YOUR_PAYPAL_BUTTON_ID&lc=US&item_name=USBAutorun&currency_code=USD&bn=PP%2dDonationsBF%3abtn_donate_SM%2egif%3aNonHosted");
             }
             catch (Exception)
             {
